@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
-using System.Windows.Forms;
 using System.Drawing.Design;
 using System.Globalization;
 

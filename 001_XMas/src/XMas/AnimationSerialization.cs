@@ -5,7 +5,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
-using System.Windows.Forms;
 using System.Drawing.Design;
 using System.Globalization;
 
