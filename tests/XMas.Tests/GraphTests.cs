@@ -44,6 +44,18 @@ namespace XMas.Tests
         }
 
         [Fact]
+        public void RemovingAnUnconnectedChildKeepsTheBlendTimesInStep()
+        {
+            AnimNode_BlendList blend = new AnimNode_BlendList();
+            blend.AddChild("Element 1", 0.0f);
+            blend.AddChild("Element 2", 0.0f);
+            blend.BlendInTimesList = new List<float> { 0.2f, 0.5f, 0.9f };
+
+            Assert.True(blend.RemoveChild(1));
+            Assert.Equal(new List<float> { 0.2f, 0.9f }, blend.BlendInTimesList);
+        }
+
+        [Fact]
         public void BlendListBlendsOverTheChildsTimeAndRewindsTheClipThatLosesWeight()
         {
             AnimNode_BlendList blend = new AnimNode_BlendList();

@@ -154,9 +154,10 @@ namespace XMas
 			if (!_bFixedChildren && iIdxNode >= 0 && iIdxNode < _animNodeItemList.Count)
 			{
 				// remove connection
-				bRet = DestroyOutcomeNodeConnection(iIdxNode);
+				DestroyOutcomeNodeConnection(iIdxNode);
 				// remove child
 				_animNodeItemList.RemoveAt(iIdxNode);
+				bRet = true;
 			}
 			return bRet;
 		}
