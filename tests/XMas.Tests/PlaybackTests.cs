@@ -11,13 +11,16 @@ namespace XMas.Tests
         public void LoopingClipWraps()
         {
             AnimNode_Animation anim = Rig.Anim("walk");
-            XMAnimationSystem system = Rig.Graph(Rig.Skeleton(4, 1, "walk"), anim);
+            XMAnimationSystem system = Rig.Graph(Rig.Skeleton(10, 1, "walk"), anim);
 
-            Rig.Step(system, 0.25);
-            Assert.Equal(2, anim.CurrentKeyframe);
-            Rig.Step(system, 0.2);
+            Rig.Step(system, 0.05);
             Assert.Equal(0, anim.CurrentKeyframe);
-            Assert.Equal(0.05, anim.CurrentTime.TotalSeconds, 4);
+            // 1.25 s is two and a half frames past the end of the 1 s clip
+            Rig.Step(system, 1.2);
+            Assert.Equal(2, anim.CurrentKeyframe);
+            Assert.Equal(0.25, anim.CurrentTime.TotalSeconds, 4);
+            Rig.Step(system, 0.1);
+            Assert.Equal(3, anim.CurrentKeyframe);
         }
 
         [Fact]

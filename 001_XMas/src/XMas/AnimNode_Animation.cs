@@ -276,9 +276,9 @@ namespace XMas
                             }
                             else
                             {
-                                // Keeps only the part of time past the current frame start, so
-                                // playback restarts near frame zero with the leftover fraction.
-                                float fNewFrameNumber = (float)_currentTimeValue.TotalSeconds - (_animationClip.frame_rate * _iCurrentKeyframe);
+                                // Takes one clip length off the time, as off the keyframe below,
+                                // so playback goes on at the same point of the next pass.
+                                float fNewFrameNumber = (float)_currentTimeValue.TotalSeconds - (_animationClip.frame_rate * _animationClip.list_frames.Count);
                                 _currentTimeValue = TimeSpan.FromSeconds(fNewFrameNumber);
 
                                 _iCurrentKeyframe -= _animationClip.list_frames.Count;
