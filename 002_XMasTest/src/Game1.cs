@@ -5,7 +5,6 @@ using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -116,7 +115,7 @@ namespace XMasTest
             List<Assembly> ExtraReflexionAssembly = new List<Assembly>();
 
             // The file path is relative to the working directory, not to Content.RootDirectory.
-            _animationSystem = XMAnimationSystem.LoadFromFile(@".\Content\AnimGraph.xmas", skinningData, ExtraReflexionAssembly);
+            _animationSystem = XMAnimationSystem.LoadFromFile(@"./Content/AnimGraph.xmas", skinningData, ExtraReflexionAssembly);
 
             // Assign the reflection object and hook the end event before the first Update, which
             // is the first place the graph is advanced.
@@ -223,9 +222,9 @@ namespace XMasTest
             }
             
 
-            // SaveState restores the device state after the text is drawn, so the skinned model's
+            // The device state is set back after the text is drawn, so the skinned model's
             // render state is not left changed.
-            spriteBatch.Begin( SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState );
+            spriteBatch.Begin( SpriteSortMode.Immediate, BlendState.AlphaBlend );
 
             const float delta = 1f;
             const float leftMargin = 20f;
@@ -239,6 +238,8 @@ namespace XMasTest
             spriteBatch.DrawString(spriteFont, fps, new Vector2(leftMargin-delta, topMargin-delta+23f), Color.White);
            
             spriteBatch.End();
+            GraphicsDevice.BlendState = BlendState.Opaque;
+            GraphicsDevice.DepthStencilState = DepthStencilState.Default;
         }
 
         private void HandleInput()
