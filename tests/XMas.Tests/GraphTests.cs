@@ -118,6 +118,11 @@ namespace XMas.Tests
             Rig.Step(system, 0.25);
             Assert.Equal(0.5f, cross.ItemList[1].LocalWeigth, 4);
             Assert.Equal(new[] { 1.0f, 0.0f, 0.0f }, Weights(range));
+
+            range.RangeValueList = new List<float> { 0.0f, 2.0f, 4.0f };
+            driver.Speed = 3.0f;
+            Rig.Step(system, 0.25);
+            Assert.Equal(new[] { 0.0f, 0.5f, 0.5f }, Weights(range));
         }
 
         [Fact]

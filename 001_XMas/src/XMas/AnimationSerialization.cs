@@ -694,6 +694,14 @@ namespace XMas
         }
 
 		/// <summary>
+		/// Return the value before the 0..1 limit, for nodes with their own range
+		/// </summary>
+        protected float GetUnlimitedValue()
+        {
+            return base.GetValue();
+        }
+
+		/// <summary>
 		/// Put Here the code to execute after UpdateWeigths calls, like calculate the matrix animation palette
 		/// </summary>
 		public override void PostUpdateWeights(TimeSpan elapsedTime)
@@ -924,6 +932,7 @@ namespace XMas
 				else
 				{
 					// from reflexion, already in range
+					fRet = GetUnlimitedValue();
 					// limit value
 					if (fRet < _RangeValueList[0]) fRet = _RangeValueList[0];
 					if (fRet > _RangeValueList[_RangeValueList.Count-1]) fRet = _RangeValueList[_RangeValueList.Count-1];
