@@ -55,6 +55,20 @@ namespace XMas.Tests
             Assert.Equal(0.3, anim.CurrentTime.TotalSeconds, 4);
             Rig.Step(system, 0.05);
             Assert.Equal(2, anim.CurrentKeyframe);
+
+            AnimNode_BlendList blend = new AnimNode_BlendList();
+            blend.AddChild("Element 1", 0.0f);
+            blend.BlendInTimesList[1] = 0.0f;
+            blend.ReflexionProperty = "State";
+            AnimNode_Animation unknown = Rig.Anim("gone");
+            unknown.Rate = -1.0f;
+            system = Rig.Graph(Rig.Skeleton(4, 1, "walk"), blend, unknown, Rig.Anim("walk"));
+            Rig.Driver driver = new Rig.Driver();
+            system.ReflexionObject = driver;
+            Rig.Step(system, 0.1);
+            driver.State = Rig.Mode.Second;
+            Rig.Step(system, 0.1);
+            Assert.Equal(0.0f, unknown.IncomeWeigth);
         }
 
         [Fact]

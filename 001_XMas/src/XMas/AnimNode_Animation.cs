@@ -203,9 +203,8 @@ namespace XMas
                     _currentTimeValue = TimeSpan.Zero;
                     _iCurrentKeyframe = 0;
                 }
-                else
+                else if (_animationClip != null)
                 {
-                    // Assumes a clip is loaded whenever the rate is negative here.
                     _iCurrentKeyframe = _animationClip.list_frames.Count - 1;
                     _currentTimeValue = TimeSpan.FromSeconds(_animationClip.frame_rate * _iCurrentKeyframe);
                 }
