@@ -140,6 +140,17 @@ namespace XMas.Tests
             Rig.Step(system, 0.3);
             Assert.Equal(1.0f, second.IncomeWeigth);
             Assert.Equal(0.0f, first.IncomeWeigth);
+
+            random = new AnimNode_Random();
+            AnimNode_BlendList blend = new AnimNode_BlendList();
+            system = Rig.Graph(Rig.Skeleton(2, 1, "idle", "run"), random, Rig.Anim("idle"), blend);
+            system.AddNode(second);
+            system.LinkTwoNodes(blend, 0, second);
+            Rig.Step(system, 0.15);
+            Rig.Step(system, 0.1);
+            Rig.Step(system, 0.01);
+            Rig.Step(system, 0.3);
+            Assert.Equal(1.0f, blend.IncomeWeigth);
         }
 
         static float[] Weights(AnimationNode node)

@@ -473,7 +473,7 @@ namespace XMas
 			if (iNextAnimIdx != -1)
 			{
 				// reset previous animation time
-				AnimNode_Animation nodeChildAnim = (AnimNode_Animation)(_animNodeItemList[iNextAnimIdx].AnimNodeDestination);
+				AnimNode_Animation nodeChildAnim = _animNodeItemList[iNextAnimIdx].AnimNodeDestination as AnimNode_Animation;
 				if( nodeChildAnim!= null && nodeChildAnim.Loop == false)
 					nodeChildAnim.ResetTime();
 				// set value in editor
