@@ -91,6 +91,13 @@ namespace XMas.Tests
             Assert.True(run.SendAnimEndEvent);
             Assert.False(run.RewindAtZeroWeight);
             Assert.NotNull(run.AnimationClip);
+
+            AnimNode_CrossFade twice = new AnimNode_CrossFade();
+            XMAnimationSystem both = Rig.Graph(Rig.Skeleton(4, 1, "idle"), twice, Rig.Anim("idle"));
+            Assert.True(both.LinkTwoNodes(twice, 1, both.AnimNodeList[2]));
+            both = SaveAndLoad(both, xml => xml);
+            Rig.Step(both, 0.1);
+            Assert.Equal(1.0f, both.AnimNodeList[2].IncomeWeigth);
         }
 
         [Fact]

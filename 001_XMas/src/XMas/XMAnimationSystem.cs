@@ -7,6 +7,7 @@ using System.Xml.Schema;
 using Microsoft.Xna.Framework;
 using System.Reflection;
 using System.Globalization;
+using System.Linq;
 
 namespace XMas
 {
@@ -312,7 +313,7 @@ namespace XMas
                     node.IncomeWeigth = 1f;
                 else
                     node.IncomeWeigth = 0;
-                foreach (AnimationNode parent in node.ParentNodes )
+                foreach (AnimationNode parent in node.ParentNodes.Distinct() )
                 {
                     foreach (AnimationNodeItem item in parent.ItemList)
                     {
