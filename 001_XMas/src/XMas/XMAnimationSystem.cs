@@ -568,8 +568,7 @@ namespace XMas
 
         /// <summary>
         /// The plugin list replaces the static assembly list, and a null list clears it. Skinning
-        /// data is applied after ReadXml has rebuilt the graph. If deserialization throws, the
-        /// stream is not closed.
+        /// data is applied after ReadXml has rebuilt the graph.
         /// </summary>
         public static XMAnimationSystem LoadFromFile(string FileName, CSkeletonData skinningData, List<Assembly> PluginList)
         {
@@ -589,8 +588,11 @@ namespace XMas
                 {
                     throw e;
                 }
+                finally
+                {
+                    stream.Close();
+                }
                 manRes.SkiningData = skinningData;                
-                stream.Close();           
             }
             return manRes;
         }        
