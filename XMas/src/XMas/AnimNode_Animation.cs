@@ -344,8 +344,7 @@ namespace XMas
             base.ReadXml(reader);
 
             // Node Version
-            float version;
-            version = reader.ReadElementContentAsFloat("SerializationVersionChild", reader.NamespaceURI);
+            reader.ReadElementContentAsFloat("SerializationVersionChild", reader.NamespaceURI);
 
             // The field is set directly, so the clip is not re-resolved here; SkeletonData must be
             // assigned afterwards for playback.

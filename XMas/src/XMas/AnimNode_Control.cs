@@ -19,7 +19,7 @@ namespace XMas
 	public class AnimNode_BlendList : AnimationNode
 	{
         #region --- Private vars ---
-		protected const float _SerializationVersionChild = (float)(1.0f);			// serialization version
+		protected const float _SerializationVersionChild = 1.0f;			// serialization version
 		
 		protected List<float> _BlendInTimesList;			// list w BlendInTime for animations
 		protected double _BlendTotalTime;
@@ -57,7 +57,7 @@ namespace XMas
 			base.Initialize(ID);
 			_strName = "Blend List";
 			// create properties
-			AddChild("Element 0", ((float)1.0f));
+			AddChild("Element 0", 1.0f);
 			
 			_fCurrentValue = 0.0f;
 			_fEditorValue = 0.0f;
@@ -81,7 +81,7 @@ namespace XMas
                         _BlendTotalTime = _BlendInTimesList[idxChild];
                     _BlendCurrentTime = 0.0;
                     _BlendNodeIdx = oldIdxChild;
-                    _fCurrentValue = (float)idxChild;
+                    _fCurrentValue = idxChild;
                 }
 			}
 		}
@@ -256,9 +256,8 @@ namespace XMas
 			writer.WriteStartElement("BlendList");
 			foreach (float fTime in _BlendInTimesList)
 			{
-				float fVal = fTime;
 				writer.WriteStartElement("Blend");
-				writer.WriteElementString("Time", fVal.ToString(new CultureInfo("en-US")));
+				writer.WriteElementString("Time", fTime.ToString(new CultureInfo("en-US")));
 				writer.WriteEndElement();
 			}
 			writer.WriteEndElement();
@@ -337,7 +336,7 @@ namespace XMas
 
 		#region --- Private vars ---
 
-		protected const float _SerializationVersionRandom = (float)(1.0f);				// serialization version
+		protected const float _SerializationVersionRandom = 1.0f;				// serialization version
 		protected List<Random_Data> _RandomDataList;									// random list
 		#endregion
 
@@ -453,7 +452,7 @@ namespace XMas
 			Random randNum = new Random();
 			// A single draw over the combined weight of eligible children. Unless CanRepeat is
 			// set, the child that just ended is left out.
-			float fRandomVal = (float)(randNum.NextDouble()) * fTotalWeigth;
+			float fRandomVal = (float)randNum.NextDouble() * fTotalWeigth;
 
 			// get next animation index
 			int iNextAnimIdx = -1;
@@ -557,7 +556,7 @@ namespace XMas
 	public class AnimNode_CrossFade : AnimationNode
 	{
         #region --- Private vars ---
-		protected const float _SerializationVersionChild = (float)(1.0f);			// serialization version
+		protected const float _SerializationVersionChild = 1.0f;			// serialization version
 		
         protected float _UpSpeed;                                            // Speed in percent per second when going up value (1)
         protected float _DownSpeed;                                          // Speed in percent per second when going down value (0)
@@ -627,7 +626,7 @@ namespace XMas
 		/// </summary>
 		public override void HandleSliderMove(int iNewValue)
 		{
-			_fEditorValue = ((float)iNewValue) / 100.0f;
+			_fEditorValue = iNewValue / 100.0f;
 		}
 
 		/// <summary>
@@ -752,7 +751,7 @@ namespace XMas
 	public class AnimNode_RangeCrossFade : AnimNode_CrossFade
 	{
         #region --- Private vars ---
-		protected const float _SerializationVersionRangeCrossFade = (float)(1.0f);			// serialization version
+		protected const float _SerializationVersionRangeCrossFade = 1.0f;			// serialization version
 		
 		protected List<float> _RangeValueList;												// list with all ranges
 		protected bool _bIsInEditor;														// for knowed if the value came from editor or previous node
@@ -862,7 +861,7 @@ namespace XMas
 		/// </summary>
 		public override void HandleSliderMove(int iNewValue)
 		{
-			_fEditorValue = ((float)iNewValue) / 100.0f;
+			_fEditorValue = iNewValue / 100.0f;
 			// Once the slider has been used, later values are treated as 0..1 and rescaled,
 			// including values that come from reflection.
 			_bIsInEditor = true;
@@ -877,7 +876,6 @@ namespace XMas
 			CalcCurrentValueWithSpeed(GetValue(), (float)DeltaSeconds);
 			// calc child weigths
 			int iChild = 0;
-			iChild = 0;
 			// Walks adjacent pairs of the sorted range list. Only the first pair holding
 			// _fCurrentValue gets weights, and every child before it is zeroed.
 			for (; iChild < _RangeValueList.Count - 1; iChild++)
@@ -968,8 +966,7 @@ namespace XMas
             {
                 writer.WriteStartElement("Range");
 				// write value
-				float fVal = (float)fRangeVal;
-				writer.WriteElementString("Value", fVal.ToString(new CultureInfo("en-US")));
+				writer.WriteElementString("Value", fRangeVal.ToString(new CultureInfo("en-US")));
 
                 writer.WriteEndElement();
             }

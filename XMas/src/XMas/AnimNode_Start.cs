@@ -96,9 +96,8 @@ namespace XMas
             base.ReadXml(reader);
 
             // Node Version
-            float version;
             // The version is read only to move past the element and is not used yet.
-            version = reader.ReadElementContentAsFloat("SerializationVersionChild", reader.NamespaceURI);
+            reader.ReadElementContentAsFloat("SerializationVersionChild", reader.NamespaceURI);
         }
 
         #endregion

@@ -19,7 +19,7 @@ namespace XMas
 	{
 		#region ----- Private vars -----
 
-		protected const float _SerializationVersion = (float)(1.0f);			// serialization version
+		protected const float _SerializationVersion = 1.0f;			// serialization version
 
 		protected Guid _ID;														///< unique ID		
 		protected string _strName;												///< Display Name

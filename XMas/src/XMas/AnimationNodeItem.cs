@@ -120,9 +120,8 @@ namespace XMas
         public void ReadXml(XmlReader reader)
         {
             // Node Version
-            float version;
             // The version is read to move past the element but is not otherwise used yet.
-            version = reader.ReadElementContentAsFloat("SerializationVersion", reader.NamespaceURI);            
+            reader.ReadElementContentAsFloat("SerializationVersion", reader.NamespaceURI);            
   
             // Text
             _strText = reader.ReadElementContentAsString("Text", reader.NamespaceURI);

@@ -41,7 +41,7 @@ namespace XMas
 
             // frame_rate is used elsewhere as seconds per frame, not frames per second: time
             // divided by it gives the frame index.
-            model.frame_rate = (float)input.ReadObject<float>();
+            model.frame_rate = input.ReadObject<float>();
             // Each entry is one keyframe; its position in the list is the keyframe index used by
             // the animation node.
             model.list_frames = input.ReadObject<List<CSkeletonData.CFramesData>>();

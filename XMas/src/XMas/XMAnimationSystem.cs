@@ -68,8 +68,6 @@ namespace XMas
 
                 if (_skinningDataValue != null)
                 {
-                    _skinningDataValue = value;
-
                     Dictionary<string, CSkeletonData.CAnimationData>.Enumerator j = _skinningDataValue.list_animations.GetEnumerator();	
                     if ( j.MoveNext() )
                     {
@@ -216,9 +214,9 @@ namespace XMas
 
                 if (Node as AnimNode_Animation != null)
                 {
-                    if (_animationNodesList.Contains((Node as AnimNode_Animation)))
+                    if (_animationNodesList.Contains(Node as AnimNode_Animation))
                     {
-                        _animationNodesList.Remove((Node as AnimNode_Animation));
+                        _animationNodesList.Remove(Node as AnimNode_Animation);
                     }
                 }
 
@@ -578,15 +576,10 @@ namespace XMas
             {
                 SetAssemblyList(PluginList);
 
-                manRes = new XMAnimationSystem();
                 XmlSerializer serializer = new XmlSerializer(typeof(XMAnimationSystem));
                 try
                 {
                     manRes = (XMAnimationSystem)serializer.Deserialize(stream);
-                }
-                catch (Exception e)
-                {
-                    throw e;
                 }
                 finally
                 {
