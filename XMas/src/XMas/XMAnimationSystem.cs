@@ -464,7 +464,7 @@ namespace XMas
                 if (bFinalHaveValue)
                     _skinTransforms[i] = _skinningDataValue.bind_skeleton[i] * _worldTransforms[i];
                 else
-                    _skinTransforms[i] = Matrix.CreateFromYawPitchRoll(0f, -1.57079632f, 0);//this rotation is to adapt the back face that is not well normalized in all models. This operation is lost with the multiplication wit identity
+                    _skinTransforms[i] = Matrix.CreateFromYawPitchRoll(0f, -MathHelper.PiOver2, 0);//this rotation is to adapt the back face that is not well normalized in all models. This operation is lost with the multiplication wit identity
         }
 
         private Matrix BlendTransforms(ref Matrix BoneOrigin, ref Matrix BoneDestination, float fWeight)
