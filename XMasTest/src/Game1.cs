@@ -287,7 +287,7 @@ namespace XMasTest
         {
             // The step is in milliseconds, so camera speeds are per millisecond. For example, 16
             // ms times 0.25 turns the arc by 4 degrees.
-            float lAdjustSpeed = (float)(gameTime.ElapsedGameTime.TotalMilliseconds);
+            float lAdjustSpeed = (float)gameTime.ElapsedGameTime.TotalMilliseconds;
 
             // Check for input to rotate the camera up and down around the model.
             if (currentKeyboardState.IsKeyDown(Keys.Up))
